@@ -25,6 +25,7 @@ namespace OBUpdater
 
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(FullFileName));
                 if (File.Exists(FullFileNameOld))
                 {
                     try
