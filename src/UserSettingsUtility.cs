@@ -88,7 +88,7 @@ namespace OBUpdater
                         if (getOuterXml)
                             return item.OuterXml;
                         else
-                            return item.InnerXml;
+                            return item.InnerText;
                     }
                 }
             }
@@ -119,7 +119,7 @@ namespace OBUpdater
                  {
                      if (item.Name == key)
                      {
-                         item.InnerXml = newValue;
+                         item.InnerText = newValue;
                          isFinded = true;
                          break;
                      }

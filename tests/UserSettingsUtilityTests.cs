@@ -26,6 +26,11 @@ namespace OBUpdater
             Assert.Equal("Dark", UserSettingsUtility.Get("Theme", "Light"));
             Assert.Equal("<Theme>Dark</Theme>", UserSettingsUtility.Get("Theme", "Light", true));
 
+            Assert.True(UserSettingsUtility.Set("Note", "Tom & Jerry <cartoon>"));
+            Assert.Equal("Tom & Jerry <cartoon>", UserSettingsUtility.Get("Note", ""));
+            Assert.True(UserSettingsUtility.Set("Note", "R&D <team>"));
+            Assert.Equal("R&D <team>", UserSettingsUtility.Get("Note", ""));
+
             Assert.Equal("dflt", UserSettingsUtility.Get("Missing", "dflt"));
             Assert.Contains("<Missing>dflt</Missing>", SettingsFileText());
         }
