@@ -18,7 +18,7 @@ namespace OBUpdater
         static readonly string FullFileName = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Pexim Solutions\OfficeBanking", FileName);
         static XmlDocument document = null;
 
-        static private bool ChackUserSettings()
+        static private bool CheckUserSettings()
         {
             if (document != null)
                 return true;
@@ -70,7 +70,7 @@ namespace OBUpdater
 
         static public string Get(string key, string defaultValue, bool getOuterXml)
         {
-            if (!ChackUserSettings())
+            if (!CheckUserSettings())
                 return defaultValue;
 
             XmlNodeList xmlNodeList = document.SelectNodes("/" + SettingsName);
@@ -102,7 +102,7 @@ namespace OBUpdater
 
         static public bool Set(string key, string newValue)
         {
-            if (!ChackUserSettings())
+            if (!CheckUserSettings())
                 return false;
 
              XmlNodeList xmlNodeList = document.SelectNodes("/" + SettingsName);
