@@ -9,12 +9,12 @@ namespace OBUpdater
     public class ScriptConfigurationSection : ConfigurationSection
     {
         public const string SectionName = "ScriptConfigurationSection";
-        const string cultureProviders = "ScriptProviderCollection";
+        const string scriptProviders = "ScriptProviderCollection";
 
-        [ConfigurationProperty(cultureProviders)]
+        [ConfigurationProperty(scriptProviders)]
         public ScriptProviderCollection ScriptProviders
         {
-            get { return (ScriptProviderCollection)base[cultureProviders]; }
+            get { return (ScriptProviderCollection)base[scriptProviders]; }
         }
     }
 
